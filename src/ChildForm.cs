@@ -672,20 +672,20 @@ namespace PictureMojiAnimationGif
                     }
                     _マウスを押している途中 = true;
 
-                    // The snapshot is taken before the dot is set, so it holds the picture as it
-                    // was before this entry.
+                    this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
+
+                    // The snapshot is taken after the dot is set, so it holds the picture as it
+                    // is after this entry.
                     koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
                     ドット操作履歴.Add(koumoku);
-
-                    this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
                     break;
                 case ToolMode.鉛筆:
                     _マウスを押している途中 = true;
 
+                    this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
+
                     koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
                     ドット操作履歴.Add(koumoku);
-
-                    this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
                     break;
                 case ToolMode.入れ替え:
                     _マウスを押している途中 = true;
@@ -699,10 +699,10 @@ namespace PictureMojiAnimationGif
                         _マウスを押している途中 = true;
                         koumoku.色 = _前景色;
 
+                        this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
+
                         koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
                         ドット操作履歴.Add(koumoku);
-
-                        this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
                     }
                     break;
                 case ToolMode.塗り:
@@ -874,6 +874,7 @@ namespace PictureMojiAnimationGif
                 if (ok == true)
                 {
                     操作履歴 koumoku = new 操作履歴();
+                    koumoku.操作 = this.ToolMode;
                     koumoku.X = e.X / _倍率;
                     koumoku.Y = e.Y / _倍率;
                     if (koumoku.X > DotSize - 1 || koumoku.Y > DotSize - 1 || koumoku.X < 0 || koumoku.Y < 0)
@@ -901,10 +902,10 @@ namespace PictureMojiAnimationGif
                             _マウスを押している途中 = true;
                             _選択マスク.CopyTo(koumoku.選択マスク, 0);
 
+                            this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
+
                             koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
                             ドット操作履歴.Add(koumoku);
-
-                            this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
 
                             編集画像.Refresh();
                             break;
@@ -913,10 +914,10 @@ namespace PictureMojiAnimationGif
                             _マウスを押している途中 = true;
                             _選択マスク.CopyTo(koumoku.選択マスク, 0);
 
+                            this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
+
                             koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
                             ドット操作履歴.Add(koumoku);
-
-                            this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
                             編集画像.Refresh();
                             break;
                         case ToolMode.入れ替え:
@@ -926,10 +927,10 @@ namespace PictureMojiAnimationGif
                                 _マウスを押している途中 = true;
                                 _選択マスク.CopyTo(koumoku.選択マスク, 0);
 
+                                this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
+
                                 koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
                                 ドット操作履歴.Add(koumoku);
-
-                                this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
                                 編集画像.Refresh();
                             }
                             break;
@@ -954,8 +955,6 @@ namespace PictureMojiAnimationGif
                                     temp_range[0].Y = temp_range[1].Y;
                                     temp_range[1].Y = temp_y;
                                 }
-                                _範囲start = temp_range[0];
-                                _範囲end = temp_range[1];
                                 for (int x = 0; x < 20; x++)
                                 {
                                     for (int y = 0; y < 20; y++)
@@ -1116,7 +1115,7 @@ namespace PictureMojiAnimationGif
             }
         }
         /// <summary>
-        /// This only acts on a finished selection. The snapshot is taken before erasing, and the
+        /// This only acts on a finished selection. The snapshot is taken after erasing, and the
         /// entry is recorded as 範囲消去 so that UndoProc can replay it with the stored mask and
         /// colour.
         /// </summary>
@@ -1131,9 +1130,6 @@ namespace PictureMojiAnimationGif
                 dotliststaidx.色 = _背景色;
                 _選択マスク.CopyTo(dotliststaidx.選択マスク, 0);
                 dotliststaidx.ドラッグdiff = _ドラッグdiff;
-                dotliststaidx.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
-
-                ドット操作履歴.Add(dotliststaidx);
 
                 for (int x = 0; x < 20; x++)
                 {
@@ -1146,6 +1142,9 @@ namespace PictureMojiAnimationGif
                         }
                     }
                 }
+                dotliststaidx.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
+
+                ドット操作履歴.Add(dotliststaidx);
                 _選択完了 = false;
                 _選択開始 = false;
 
@@ -1177,9 +1176,6 @@ namespace PictureMojiAnimationGif
                 dotliststaidx.色 = _背景色;
                 _選択マスク.CopyTo(dotliststaidx.選択マスク, 0);
                 dotliststaidx.ドラッグdiff = _ドラッグdiff;
-                dotliststaidx.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
-
-                ドット操作履歴.Add(dotliststaidx);
 
                 for (int x = 0; x < 20; x++)
                 {
@@ -1190,6 +1186,9 @@ namespace PictureMojiAnimationGif
                         _範囲選択画像.SetPixel(x, y, _背景色);
                     }
                 }
+                dotliststaidx.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
+
+                ドット操作履歴.Add(dotliststaidx);
 
                 _選択完了 = true;
                 _選択開始 = true;
