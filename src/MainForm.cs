@@ -323,7 +323,7 @@ namespace PictureMojiAnimationGif
         {
             child.MdiParent = this;
             child.再描画イベント = new ChildForm.redrawevent(this.子画面_再描画);
-            child.色取得イベント = new ChildForm.GetColorEvent(this.子画面_色取得);
+            child.色取得イベント = new ChildForm.GetColorEvent(this.色を設定);
             child.操作変更イベント = new ChildForm.ChangeOperation(this.ツール変更);
             child.ToolMode = _toolmode;
             child.前景色 = _前景色;
@@ -418,7 +418,8 @@ namespace PictureMojiAnimationGif
         }
 
         /// <summary>
-        /// n = 0 sets 前景色 and n = 1 sets 背景色, on the swatch and on the active child.
+        /// n = 0 sets 前景色 and n = 1 sets 背景色, on the swatch and on the active child. The children's
+        /// 色取得イベント comes here too; its -1, sent while the eyedropper is dragged, changes neither.
         /// </summary>
         private void 色を設定(System.Drawing.Color 色, int n)
         {
@@ -441,14 +442,6 @@ namespace PictureMojiAnimationGif
                     child.背景色 = 色;
                 }
             }
-        }
-
-        /// <summary>
-        /// -1, sent while the eyedropper is dragged, changes neither colour.
-        /// </summary>
-        private void 子画面_色取得(System.Drawing.Color GetColor, int _ActiveColor)
-        {
-            色を設定(GetColor, _ActiveColor);
         }
 
         /// <summary>
