@@ -571,6 +571,7 @@ namespace PictureMojiAnimationGif
         {
             if (_範囲選択画像 != null)
             {
+                bool[] 移動後マスク = new bool[20 * 20];
                 for (int x = 0; x < 20; x++)
                 {
                     for (int y = 0; y < 20; y++)
@@ -589,14 +590,16 @@ namespace PictureMojiAnimationGif
                                     // Floating pixels pushed off the grid are dropped. After the
                                     // reset below they cannot be recovered.
                                     _画像.SetPixel(x + _ドラッグdiff.X, y + _ドラッグdiff.Y, drawed_Color);
+                                    移動後マスク[20 * (y + _ドラッグdiff.Y) + x + _ドラッグdiff.X] = true;
                                 }
                             }
                         }
                     }
                 }
-                // The offset is zeroed because the pixels now live in _画像. The mask and the
-                // floating image are left as they are, so callers that want a clean state follow
-                // this with 選択解除.
+                // The offset is zeroed because the pixels now live in _画像, and the mask moves with
+                // them. The floating image is left as it is, so callers that want a clean state
+                // follow this with 選択解除.
+                移動後マスク.CopyTo(_選択マスク, 0);
                 _ドラッグdiff.X = 0;
                 _ドラッグdiff.Y = 0;
             }
@@ -772,8 +775,9 @@ namespace PictureMojiAnimationGif
                         else
                         {
                             _ドラッグ中 = true;
-                            // The start point and base range are captured once per drag. _ドラッグInit
-                            // is cleared again when a new selection starts.
+                            // The start point and base range are captured once per selection. _ドラッグInit
+                            // is cleared again when a new selection starts. A later drag moves the
+                            // start point so that the offset goes on from where it is.
                             if (!_ドラッグInit)
                             {
                                 _ドラッグInit = true;
@@ -782,6 +786,10 @@ namespace PictureMojiAnimationGif
                                 _ドラッグdiff = new System.Drawing.Point(0, 0);
                                 _ドラッグBasestart = _範囲start;
                                 _ドラッグBaseend = _範囲end;
+                            }
+                            else
+                            {
+                                _ドラッグstart = new System.Drawing.Point(e.X / _倍率 - _ドラッグdiff.X, e.Y / _倍率 - _ドラッグdiff.Y);
                             }
                         }
                     }
@@ -814,6 +822,10 @@ namespace PictureMojiAnimationGif
                                 _ドラッグdiff = new System.Drawing.Point(0, 0);
                                 _ドラッグBasestart = _範囲start;
                                 _ドラッグBaseend = _範囲end;
+                            }
+                            else
+                            {
+                                _ドラッグstart = new System.Drawing.Point(e.X / _倍率 - _ドラッグdiff.X, e.Y / _倍率 - _ドラッグdiff.Y);
                             }
                         }
                     }
@@ -910,7 +922,7 @@ namespace PictureMojiAnimationGif
                             編集画像.Refresh();
                             break;
                         case ToolMode.消しゴム:
-                            koumoku.色 = _背景色;
+                            koumoku.色 = e.Button == System.Windows.Forms.MouseButtons.Right ? _前景色 : _背景色;
                             _マウスを押している途中 = true;
                             _選択マスク.CopyTo(koumoku.選択マスク, 0);
 
@@ -925,6 +937,7 @@ namespace PictureMojiAnimationGif
                             if (押し続け色.A == _背景色.A && 押し続け色.R == _背景色.R && 押し続け色.G == _背景色.G && 押し続け色.B == _背景色.B)
                             {
                                 _マウスを押している途中 = true;
+                                koumoku.色 = _前景色;
                                 _選択マスク.CopyTo(koumoku.選択マスク, 0);
 
                                 this._画像.SetPixel(koumoku.X, koumoku.Y, koumoku.色);
@@ -999,8 +1012,9 @@ namespace PictureMojiAnimationGif
                                 this.Cursor = System.Windows.Forms.Cursors.Hand;
                             }
                         }
-                        else
+                        else if (this.Cursor == System.Windows.Forms.Cursors.Hand)
                         {
+                            // The tool's cursor is loaded again only when leaving the selection.
                             if (this.ToolMode == ToolMode.自動選択)
                             {
                                 MouseCursorChange(ToolMode.自動選択カーソルだけ変更);
@@ -1011,7 +1025,7 @@ namespace PictureMojiAnimationGif
                             }
                         }
                     }
-                    else
+                    else if (this.Cursor == System.Windows.Forms.Cursors.Hand)
                     {
                         if (this.ToolMode == ToolMode.自動選択)
                         {
@@ -1372,6 +1386,23 @@ namespace PictureMojiAnimationGif
                 {
                     _選択完了 = true;
                     _マウスを押している途中 = false;
+                    if (_Shiftキーが押された && _範囲選択画像 != null)
+                    {
+                        // A moved selection is put down where it shows and lifted again there,
+                        // so the region added below joins it in that place.
+                        選択画像反映();
+                        for (int x = 0; x < 20; x++)
+                        {
+                            for (int y = 0; y < 20; y++)
+                            {
+                                if (_選択マスク[y * 20 + x] == true)
+                                {
+                                    _範囲選択画像.SetPixel(x, y, _画像.GetPixel(x, y));
+                                    _画像.SetPixel(x, y, _背景色);
+                                }
+                            }
+                        }
+                    }
                     AnimationGif.FloodFiller ff = new AnimationGif.FloodFiller();
                     // The wand fills a clone, so _画像 is not altered by the fill itself. Only the
                     // lifting loop below changes _画像.
@@ -1497,7 +1528,7 @@ namespace PictureMojiAnimationGif
                 }
             }
 
-            if (this.ToolMode == ToolMode.範囲選択)
+            if (this.ToolMode == ToolMode.範囲選択 && e.Button == System.Windows.Forms.MouseButtons.Left)
             {
                 _選択完了 = true;
                 // This is reached only after a rubber-band drag rather than a move. The rectangle
@@ -1684,6 +1715,7 @@ namespace PictureMojiAnimationGif
                     }
                 }
             }
+            g.Dispose();
             e.Graphics.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.Half;
             e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
             e.Graphics.DrawImage(_画像, new System.Drawing.Rectangle(new System.Drawing.Point(0, 0), new System.Drawing.Size(20, 20)));
@@ -1709,11 +1741,15 @@ namespace PictureMojiAnimationGif
                 }
             }
             // The preview bitmap is sent to the listener only while this form is active, so only
-            // the active child reports its picture.
+            // the active child reports its picture. The listener owns it from then on.
             if (再描画イベント != null && _IsActiv)
             {
                 preview.Palette = GetColorPalette(256);
                 再描画イベント(preview);
+            }
+            else
+            {
+                preview.Dispose();
             }
         }
 

@@ -105,24 +105,28 @@ namespace PictureMojiAnimationGif.Tests
                 t.クリック(2, 2);
                 t.ツール(ToolMode.範囲選択);
                 t.クリック(1, 1);
+                t.動かす(1, 1, MouseButtons.None);
+                t.ドラッグ(1, 1, 4, 1);
                 t.主画面.選択範囲の反転ToolStripMenuItem.PerformClick();
                 Assert.Equal(399, t.選択数());
+                Assert.False(t.子画面._選択マスク[4 + 1 * 20]);
                 t.主画面.削除ToolStripMenuItem.PerformClick();
                 Assert.Equal(0, t.選択数());
-                Assert.Equal(黒, t.色(1, 1).ToArgb());
+                Assert.Equal(黒, t.色(4, 1).ToArgb());
+                Assert.Equal(白, t.色(1, 1).ToArgb());
                 Assert.Equal(白, t.色(2, 2).ToArgb());
 
                 t.主画面.すべて選択ToolStripMenuItem.PerformClick();
                 Assert.Equal(400, t.選択数());
-                Assert.Equal(白, t.色(1, 1).ToArgb());
+                Assert.Equal(白, t.色(4, 1).ToArgb());
                 t.主画面.選択解除ToolStripMenuItem.PerformClick();
                 Assert.Equal(0, t.選択数());
-                Assert.Equal(黒, t.色(1, 1).ToArgb());
+                Assert.Equal(黒, t.色(4, 1).ToArgb());
 
                 t.主画面.すべて選択ToolStripMenuItem.PerformClick();
                 t.主画面.すべて削除ToolStripMenuItem.PerformClick();
                 t.主画面.選択解除ToolStripMenuItem.PerformClick();
-                Assert.Equal(白, t.色(1, 1).ToArgb());
+                Assert.Equal(白, t.色(4, 1).ToArgb());
             }
         }
 

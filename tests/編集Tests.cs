@@ -38,8 +38,12 @@ namespace PictureMojiAnimationGif.Tests
                 t.ツール(ToolMode.消しゴム);
                 t.クリック(1, 1);
                 t.クリック(2, 2, MouseButtons.Right);
+                t.押す(4, 4, MouseButtons.Right);
+                t.動かす(5, 4, MouseButtons.Right);
+                t.離す(5, 4, MouseButtons.Right);
                 Assert.Equal(白, t.色(1, 1).ToArgb());
                 Assert.Equal(黒, t.色(2, 2).ToArgb());
+                Assert.Equal(黒, t.色(5, 4).ToArgb());
             }
         }
 
@@ -53,9 +57,13 @@ namespace PictureMojiAnimationGif.Tests
                 t.ツール(ToolMode.入れ替え);
                 t.クリック(1, 1);
                 t.ドラッグ(2, 2, 3, 2);
+                t.押す(5, 5, MouseButtons.Right);
+                t.動かす(6, 5, MouseButtons.Right);
+                t.離す(6, 5, MouseButtons.Right);
                 Assert.Equal(黒, t.色(1, 1).ToArgb());
                 Assert.Equal(赤, t.色(2, 2).ToArgb());
                 Assert.Equal(赤, t.色(3, 2).ToArgb());
+                Assert.Equal(赤, t.色(6, 5).ToArgb());
             }
         }
 
@@ -92,12 +100,19 @@ namespace PictureMojiAnimationGif.Tests
                 t.ドラッグ(2, 2, 3, 3, 4, 4);
                 Assert.Equal(9, t.選択数());
                 Assert.Equal(白, t.色(3, 3).ToArgb());
+                t.クリック(10, 10, MouseButtons.Right);
+                Assert.Equal(9, t.選択数());
                 t.動かす(3, 3, MouseButtons.None);
                 Assert.Same(Cursors.Hand, t.子画面.Cursor);
                 t.ドラッグ(3, 3, 5, 3, 6, 3);
+                t.動かす(7, 4, MouseButtons.None);
+                t.ドラッグ(7, 4, 8, 4);
                 t.動かす(15, 15, MouseButtons.None);
+                Cursor 選択のカーソル = t.子画面.Cursor;
+                t.動かす(16, 15, MouseButtons.None);
+                Assert.Same(選択のカーソル, t.子画面.Cursor);
                 t.クリック(15, 15);
-                Assert.Equal(黒, t.色(6, 3).ToArgb());
+                Assert.Equal(黒, t.色(7, 3).ToArgb());
                 Assert.Equal(白, t.色(3, 3).ToArgb());
             }
         }
@@ -123,6 +138,7 @@ namespace PictureMojiAnimationGif.Tests
                 t.クリック(1, 1);
                 t.クリック(2, 1);
                 t.クリック(5, 5);
+                t.クリック(8, 8);
                 t.ツール(ToolMode.自動選択);
                 t.クリック(1, 1);
                 Assert.Equal(2, t.選択数());
@@ -131,9 +147,14 @@ namespace PictureMojiAnimationGif.Tests
                 Assert.Equal(3, t.選択数());
                 t.動かす(5, 5, MouseButtons.None);
                 t.ドラッグ(5, 5, 5, 7);
+                t.動かす(8, 8, MouseButtons.None);
+                t.キー(Keys.ShiftKey | Keys.Shift);
+                t.クリック(8, 8);
+                Assert.Equal(4, t.選択数());
                 t.主画面.選択解除ToolStripMenuItem.PerformClick();
                 Assert.Equal(黒, t.色(1, 3).ToArgb());
                 Assert.Equal(黒, t.色(5, 7).ToArgb());
+                Assert.Equal(黒, t.色(8, 8).ToArgb());
                 Assert.Equal(白, t.色(1, 1).ToArgb());
                 Assert.Equal(白, t.色(5, 5).ToArgb());
             }
