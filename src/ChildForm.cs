@@ -29,7 +29,7 @@ namespace PictureMojiAnimationGif
         private System.Drawing.Color _グリッド色 = System.Drawing.Color.DarkGray;
         private System.Drawing.Color _前景色 = System.Drawing.Color.Black;
         private System.Drawing.Color _背景色 = System.Drawing.Color.White;
-        System.Drawing.Drawing2D.DashStyle _styleDashDot = System.Drawing.Drawing2D.DashStyle.DashDot;
+        System.Drawing.Drawing2D.DashStyle _dashStyle = System.Drawing.Drawing2D.DashStyle.DashDot;
 
         private System.Drawing.Color _透過色 = System.Drawing.Color.White;
 
@@ -526,7 +526,7 @@ namespace PictureMojiAnimationGif
                         {
                             using (System.Drawing.Pen p = new System.Drawing.Pen(選択範囲色, 2))
                             {
-                                p.DashStyle = _styleDashDot;
+                                p.DashStyle = _dashStyle;
                                 // For each selected cell, an edge is drawn wherever the neighbour
                                 // is unselected or the cell lies on the grid border. This gives
                                 // one outline around each selected region.
@@ -1137,13 +1137,13 @@ namespace PictureMojiAnimationGif
         {
             if (_選択完了)
             {
-                操作履歴 dotliststaidx = new 操作履歴();
-                dotliststaidx.操作 = ToolMode.範囲消去;
-                dotliststaidx.X = 0;
-                dotliststaidx.Y = 0;
-                dotliststaidx.色 = _背景色;
-                _選択マスク.CopyTo(dotliststaidx.選択マスク, 0);
-                dotliststaidx.ドラッグdiff = _ドラッグdiff;
+                操作履歴 koumoku = new 操作履歴();
+                koumoku.操作 = ToolMode.範囲消去;
+                koumoku.X = 0;
+                koumoku.Y = 0;
+                koumoku.色 = _背景色;
+                _選択マスク.CopyTo(koumoku.選択マスク, 0);
+                koumoku.ドラッグdiff = _ドラッグdiff;
 
                 for (int x = 0; x < 20; x++)
                 {
@@ -1156,9 +1156,9 @@ namespace PictureMojiAnimationGif
                         }
                     }
                 }
-                dotliststaidx.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
+                koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
 
-                ドット操作履歴.Add(dotliststaidx);
+                ドット操作履歴.Add(koumoku);
                 _選択完了 = false;
                 _選択開始 = false;
 
@@ -1183,13 +1183,13 @@ namespace PictureMojiAnimationGif
         {
             if (_選択完了)
             {
-                操作履歴 dotliststaidx = new 操作履歴();
-                dotliststaidx.操作 = ToolMode.範囲消去;
-                dotliststaidx.X = 0;
-                dotliststaidx.Y = 0;
-                dotliststaidx.色 = _背景色;
-                _選択マスク.CopyTo(dotliststaidx.選択マスク, 0);
-                dotliststaidx.ドラッグdiff = _ドラッグdiff;
+                操作履歴 koumoku = new 操作履歴();
+                koumoku.操作 = ToolMode.範囲消去;
+                koumoku.X = 0;
+                koumoku.Y = 0;
+                koumoku.色 = _背景色;
+                _選択マスク.CopyTo(koumoku.選択マスク, 0);
+                koumoku.ドラッグdiff = _ドラッグdiff;
 
                 for (int x = 0; x < 20; x++)
                 {
@@ -1200,9 +1200,9 @@ namespace PictureMojiAnimationGif
                         _範囲選択画像.SetPixel(x, y, _背景色);
                     }
                 }
-                dotliststaidx.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
+                koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
 
-                ドット操作履歴.Add(dotliststaidx);
+                ドット操作履歴.Add(koumoku);
 
                 _選択完了 = true;
                 _選択開始 = true;
@@ -1483,17 +1483,17 @@ namespace PictureMojiAnimationGif
                         }
                     }
                     {
-                        操作履歴 dotliststaidx = new 操作履歴();
-                        dotliststaidx.操作 = ToolMode.選択変更;
-                        dotliststaidx.X = 0;
-                        dotliststaidx.Y = 0;
-                        dotliststaidx.色 = _背景色;
-                        _選択マスク.CopyTo(dotliststaidx.選択マスク, 0);
-                        dotliststaidx.範囲選択画像 = (System.Drawing.Bitmap)_範囲選択画像.Clone();
-                        dotliststaidx.ドラッグdiff = _ドラッグdiff;
-                        dotliststaidx.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
+                        操作履歴 koumoku = new 操作履歴();
+                        koumoku.操作 = ToolMode.選択変更;
+                        koumoku.X = 0;
+                        koumoku.Y = 0;
+                        koumoku.色 = _背景色;
+                        _選択マスク.CopyTo(koumoku.選択マスク, 0);
+                        koumoku.範囲選択画像 = (System.Drawing.Bitmap)_範囲選択画像.Clone();
+                        koumoku.ドラッグdiff = _ドラッグdiff;
+                        koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
 
-                        ドット操作履歴.Add(dotliststaidx);
+                        ドット操作履歴.Add(koumoku);
 
                         // The drag state is reset and the range is set to the whole 20×20 grid.
                         // The wand region is held by the mask, not by a rectangle.
@@ -1514,17 +1514,17 @@ namespace PictureMojiAnimationGif
                     _選択完了 = true;
                     _マウスを押している途中 = false;
                     _ドラッグ中 = false;
-                    操作履歴 dotliststaidx = new 操作履歴();
-                    dotliststaidx.操作 = ToolMode.選択変更;
-                    dotliststaidx.X = 0;
-                    dotliststaidx.Y = 0;
-                    dotliststaidx.色 = _背景色;
-                    _選択マスク.CopyTo(dotliststaidx.選択マスク, 0);
-                    dotliststaidx.範囲選択画像 = (System.Drawing.Bitmap)_範囲選択画像.Clone();
-                    dotliststaidx.ドラッグdiff = _ドラッグdiff;
-                    dotliststaidx.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
+                    操作履歴 koumoku = new 操作履歴();
+                    koumoku.操作 = ToolMode.選択変更;
+                    koumoku.X = 0;
+                    koumoku.Y = 0;
+                    koumoku.色 = _背景色;
+                    _選択マスク.CopyTo(koumoku.選択マスク, 0);
+                    koumoku.範囲選択画像 = (System.Drawing.Bitmap)_範囲選択画像.Clone();
+                    koumoku.ドラッグdiff = _ドラッグdiff;
+                    koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
 
-                    ドット操作履歴.Add(dotliststaidx);
+                    ドット操作履歴.Add(koumoku);
                 }
             }
 
@@ -1579,17 +1579,17 @@ namespace PictureMojiAnimationGif
                             }
                         }
                     }
-                    操作履歴 dotliststaidx = new 操作履歴();
-                    dotliststaidx.操作 = ToolMode.選択変更;
-                    dotliststaidx.X = 0;
-                    dotliststaidx.Y = 0;
-                    dotliststaidx.色 = _背景色;
-                    _選択マスク.CopyTo(dotliststaidx.選択マスク, 0);
-                    dotliststaidx.範囲選択画像 = (System.Drawing.Bitmap)_範囲選択画像.Clone();
-                    dotliststaidx.ドラッグdiff = _ドラッグdiff;
-                    dotliststaidx.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
+                    操作履歴 koumoku = new 操作履歴();
+                    koumoku.操作 = ToolMode.選択変更;
+                    koumoku.X = 0;
+                    koumoku.Y = 0;
+                    koumoku.色 = _背景色;
+                    _選択マスク.CopyTo(koumoku.選択マスク, 0);
+                    koumoku.範囲選択画像 = (System.Drawing.Bitmap)_範囲選択画像.Clone();
+                    koumoku.ドラッグdiff = _ドラッグdiff;
+                    koumoku.スナップショット = (System.Drawing.Bitmap)_画像.Clone();
 
-                    ドット操作履歴.Add(dotliststaidx);
+                    ドット操作履歴.Add(koumoku);
                 }
                 else
                 {
@@ -1910,13 +1910,13 @@ namespace PictureMojiAnimationGif
         {
             if (_toolmode == ToolMode.範囲選択 || _toolmode == ToolMode.自動選択)
             {
-                if (_styleDashDot == System.Drawing.Drawing2D.DashStyle.DashDot)
+                if (_dashStyle == System.Drawing.Drawing2D.DashStyle.DashDot)
                 {
-                    _styleDashDot = System.Drawing.Drawing2D.DashStyle.Dash;
+                    _dashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                 }
                 else
                 {
-                    _styleDashDot = System.Drawing.Drawing2D.DashStyle.DashDot;
+                    _dashStyle = System.Drawing.Drawing2D.DashStyle.DashDot;
                 }
             }
             編集画像.Refresh();
