@@ -444,8 +444,7 @@ namespace PictureMojiAnimationGif
         private System.Drawing.Color 透過を非透過に変更(System.Drawing.Bitmap img)
         {
             System.Drawing.Color return_color = System.Drawing.Color.Empty;
-            System.Drawing.Bitmap work_img = img;
-            ColorPalette work_colorpal = work_img.Palette;
+            ColorPalette work_colorpal = img.Palette;
             if (work_colorpal.Entries.Length > 0)
             {
                 for (int i = 0; i < work_colorpal.Entries.Length; i++)
@@ -459,7 +458,7 @@ namespace PictureMojiAnimationGif
                 }
                 // Bitmap.Palette returns a copy, so the edited palette has to be assigned back
                 // before it takes effect.
-                work_img.Palette = work_colorpal;
+                img.Palette = work_colorpal;
                 return return_color;
             }
             return System.Drawing.Color.Empty;
@@ -586,10 +585,9 @@ namespace PictureMojiAnimationGif
                             {
                                 if (((x + _ドラッグdiff.X) >= 0) && ((y + _ドラッグdiff.Y) >= 0) && ((x + _ドラッグdiff.X) < 20) && ((y + _ドラッグdiff.Y) < 20))
                                 {
-                                    System.Drawing.Color drawed_Color = _範囲選択画像.GetPixel(x, y);
                                     // Floating pixels pushed off the grid are dropped. After the
                                     // reset below they cannot be recovered.
-                                    _画像.SetPixel(x + _ドラッグdiff.X, y + _ドラッグdiff.Y, drawed_Color);
+                                    _画像.SetPixel(x + _ドラッグdiff.X, y + _ドラッグdiff.Y, _範囲選択画像.GetPixel(x, y));
                                     移動後マスク[20 * (y + _ドラッグdiff.Y) + x + _ドラッグdiff.X] = true;
                                 }
                             }
@@ -1088,8 +1086,7 @@ namespace PictureMojiAnimationGif
                     if (_選択マスク[y * 20 + x] == false)
                     {
                         _選択マスク[y * 20 + x] = true;
-                        System.Drawing.Color work_dotcolor = _画像.GetPixel(x, y);
-                        _範囲選択画像.SetPixel(x, y, work_dotcolor);
+                        _範囲選択画像.SetPixel(x, y, _画像.GetPixel(x, y));
                         _画像.SetPixel(x, y, _背景色);
                     }
                     else
@@ -1122,8 +1119,7 @@ namespace PictureMojiAnimationGif
             {
                 for (int y = 0; y < 20; y++)
                 {
-                    System.Drawing.Color work_dotcolor = _画像.GetPixel(x, y);
-                    _範囲選択画像.SetPixel(x, y, work_dotcolor);
+                    _範囲選択画像.SetPixel(x, y, _画像.GetPixel(x, y));
                     _画像.SetPixel(x, y, _背景色);
                 }
             }
@@ -1420,8 +1416,7 @@ namespace PictureMojiAnimationGif
                                 {
                                     if (((x + _ドラッグdiff.X) >= 0) && ((y + _ドラッグdiff.Y) >= 0) && ((x + _ドラッグdiff.X) < 20) && ((y + _ドラッグdiff.Y) < 20))
                                     {
-                                        System.Drawing.Color drawed_Color = _範囲選択画像.GetPixel(x, y);
-                                        ff.Bmp.SetPixel(x + _ドラッグdiff.X, y + _ドラッグdiff.Y, drawed_Color);
+                                        ff.Bmp.SetPixel(x + _ドラッグdiff.X, y + _ドラッグdiff.Y, _範囲選択画像.GetPixel(x, y));
                                     }
                                 }
                             }
@@ -1464,8 +1459,7 @@ namespace PictureMojiAnimationGif
                                     // floating image and the cell under it is cleared to the
                                     // background colour. This way, moving the selection leaves
                                     // background behind.
-                                    System.Drawing.Color work_dotcolor = _画像.GetPixel(x, y);
-                                    _範囲選択画像.SetPixel(x, y, work_dotcolor);
+                                    _範囲選択画像.SetPixel(x, y, _画像.GetPixel(x, y));
                                     _画像.SetPixel(x, y, _背景色);
                                 }
                                 else
@@ -1569,8 +1563,7 @@ namespace PictureMojiAnimationGif
                             if (x >= temp_range[0].X && x <= temp_range[1].X && y >= temp_range[0].Y && y <= temp_range[1].Y)
                             {
                                 _選択マスク[(y * 20) + x] = true;
-                                System.Drawing.Color work_dotcolor = _画像.GetPixel(x, y);
-                                _範囲選択画像.SetPixel(x, y, work_dotcolor);
+                                _範囲選択画像.SetPixel(x, y, _画像.GetPixel(x, y));
                                 _画像.SetPixel(x, y, _背景色);
                             }
                             else
@@ -1840,8 +1833,7 @@ namespace PictureMojiAnimationGif
             encoder.SetQuality(20);
             encoder.SetTransparent(trans);
             System.Drawing.Bitmap work_img = new System.Drawing.Bitmap(20, 20, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
-            ColorPalette palette = work_img.Palette;
-            _画像.Palette = palette;
+            _画像.Palette = work_img.Palette;
             encoder.AddFrame(_画像);
             encoder.Finish();
             System.Windows.Forms.MessageBox.Show(FileName + " に保存しました。", System.Windows.Forms.Application.ProductName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
