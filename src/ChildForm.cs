@@ -65,7 +65,7 @@ namespace PictureMojiAnimationGif
                 _ファイル名 = "";
                 // A 32bpp bitmap is used so that SetPixel works. _原画 below starts as an identical
                 // copy and serves as the undo base.
-                _画像 = new System.Drawing.Bitmap(20, 20, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                _画像 = new System.Drawing.Bitmap(DotSize, DotSize, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                 System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(_画像);
                 g.Clear(System.Drawing.Color.White);
                 _画像.Palette = GetColorPalette(256);
@@ -80,7 +80,7 @@ namespace PictureMojiAnimationGif
             _画像 = (System.Drawing.Bitmap)画像.Clone();
             透過色 = 透過を非透過に変更(_画像);
             ColorPalette palette = _画像.Palette;
-            System.Drawing.Bitmap work_img = new System.Drawing.Bitmap(20, 20, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            System.Drawing.Bitmap work_img = new System.Drawing.Bitmap(DotSize, DotSize, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             System.Drawing.Graphics work_g = System.Drawing.Graphics.FromImage(work_img);
             work_g.Clear(System.Drawing.Color.White);
             work_g.Dispose();
@@ -110,7 +110,7 @@ namespace PictureMojiAnimationGif
             _原画 = (System.Drawing.Bitmap)画像.Clone();
             透過色 = 透過を非透過に変更(_原画);
             palette = _原画.Palette;
-            work_img = new System.Drawing.Bitmap(20, 20, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            work_img = new System.Drawing.Bitmap(DotSize, DotSize, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             work_g = System.Drawing.Graphics.FromImage(work_img);
             work_g.Clear(System.Drawing.Color.White);
             work_g.Dispose();
@@ -411,7 +411,8 @@ namespace PictureMojiAnimationGif
         }
 
         /// <summary>
-        /// The mask, the loops and the bitmaps all use a literal 20, so this must stay 20.
+        /// Cells per side. The mask arrays are sized 20 * 20 in their initializers, so this must
+        /// stay 20.
         /// </summary>
         private int DotSize = 20;
         /// <summary>
@@ -483,13 +484,13 @@ namespace PictureMojiAnimationGif
                 {
                     int DiffX = _ドラッグdiff.X;
                     int DiffY = _ドラッグdiff.Y;
-                    for (int x = 0; x < 20; x++)
+                    for (int x = 0; x < DotSize; x++)
                     {
-                        for (int y = 0; y < 20; y++)
+                        for (int y = 0; y < DotSize; y++)
                         {
                             using (System.Drawing.SolidBrush b = new System.Drawing.SolidBrush(_範囲選択画像.GetPixel(x, y)))
                             {
-                                if (_選択マスク[x + (y * 20)])
+                                if (_選択マスク[x + (y * DotSize)])
                                 {
                                     e.Graphics.FillRectangle(b, (x + DiffX) * GrData, (y + DiffY) * GrData, GrData, GrData);
                                 }
@@ -500,7 +501,7 @@ namespace PictureMojiAnimationGif
             }
             if (_グリッド線を描く)
             {
-                for (int i = 0; i < 20; i++)
+                for (int i = 0; i < DotSize; i++)
                 {
                     using (System.Drawing.Pen p = new System.Drawing.Pen(_グリッド色))
                     {
@@ -517,11 +518,11 @@ namespace PictureMojiAnimationGif
             {
                 int DiffX = _ドラッグdiff.X;
                 int DiffY = _ドラッグdiff.Y;
-                for (int x = 0; x < 20; x++)
+                for (int x = 0; x < DotSize; x++)
                 {
-                    for (int y = 0; y < 20; y++)
+                    for (int y = 0; y < DotSize; y++)
                     {
-                        if (_選択マスク[(y * 20) + x])
+                        if (_選択マスク[(y * DotSize) + x])
                         {
                             using (System.Drawing.Pen p = new System.Drawing.Pen(選択範囲色, 2))
                             {
@@ -529,16 +530,16 @@ namespace PictureMojiAnimationGif
                                 // For each selected cell, an edge is drawn wherever the neighbour
                                 // is unselected or the cell lies on the grid border. This gives
                                 // one outline around each selected region.
-                                if ((x != 0 && _選択マスク[(x - 1) + y * 20] == false) || x == 0)
+                                if ((x != 0 && _選択マスク[(x - 1) + y * DotSize] == false) || x == 0)
                                     e.Graphics.DrawLine(p, (x + DiffX) * GrData, (y + DiffY) * GrData, (x + DiffX) * GrData, (y + DiffY + 1) * GrData);
                                 // The right and bottom edges are pulled in by 2 pixels, the pen
                                 // width, so the 2-pixel line stays inside the cell.
-                                if ((x != 19 && _選択マスク[(x + 1) + y * 20] == false) || x == 19)
+                                if ((x != DotSize - 1 && _選択マスク[(x + 1) + y * DotSize] == false) || x == DotSize - 1)
                                     e.Graphics.DrawLine(p, (x + DiffX + 1) * GrData - 2, (y + DiffY) * GrData, (x + DiffX + 1) * GrData - 2, (y + DiffY + 1) * GrData);
 
-                                if ((y != 0 && _選択マスク[x + (y - 1) * 20] == false) || y == 0)
+                                if ((y != 0 && _選択マスク[x + (y - 1) * DotSize] == false) || y == 0)
                                     e.Graphics.DrawLine(p, (x + DiffX) * GrData, (y + DiffY) * GrData, (x + DiffX + 1) * GrData, (y + DiffY) * GrData);
-                                if ((y != 19 && _選択マスク[x + (y + 1) * 20] == false) || y == 19)
+                                if ((y != DotSize - 1 && _選択マスク[x + (y + 1) * DotSize] == false) || y == DotSize - 1)
                                     e.Graphics.DrawLine(p, (x + DiffX) * GrData, (y + DiffY + 1) * GrData - 2, (x + DiffX + 1) * GrData, (y + DiffY + 1) * GrData - 2);
                             }
                         }
@@ -570,25 +571,25 @@ namespace PictureMojiAnimationGif
         {
             if (_範囲選択画像 != null)
             {
-                bool[] 移動後マスク = new bool[20 * 20];
-                for (int x = 0; x < 20; x++)
+                bool[] 移動後マスク = new bool[DotSize * DotSize];
+                for (int x = 0; x < DotSize; x++)
                 {
-                    for (int y = 0; y < 20; y++)
+                    for (int y = 0; y < DotSize; y++)
                     {
-                        if (_選択マスク[20 * y + x] == true)
+                        if (_選択マスク[DotSize * y + x] == true)
                         {
                             // The index check alone is not enough, because a column overflow wraps
                             // into the next row. For example, x = 19 with diff.X = 1 gives index
                             // 20, which passes this test. The per-axis test below rejects it,
                             // because x would be 20.
-                            if ((((y + _ドラッグdiff.Y) * 20) + (x + _ドラッグdiff.X) >= 0) && (((y + _ドラッグdiff.Y) * 20) + (x + _ドラッグdiff.X) <= 399))
+                            if ((((y + _ドラッグdiff.Y) * DotSize) + (x + _ドラッグdiff.X) >= 0) && (((y + _ドラッグdiff.Y) * DotSize) + (x + _ドラッグdiff.X) <= DotSize * DotSize - 1))
                             {
-                                if (((x + _ドラッグdiff.X) >= 0) && ((y + _ドラッグdiff.Y) >= 0) && ((x + _ドラッグdiff.X) < 20) && ((y + _ドラッグdiff.Y) < 20))
+                                if (((x + _ドラッグdiff.X) >= 0) && ((y + _ドラッグdiff.Y) >= 0) && ((x + _ドラッグdiff.X) < DotSize) && ((y + _ドラッグdiff.Y) < DotSize))
                                 {
                                     // Floating pixels pushed off the grid are dropped. After the
                                     // reset below they cannot be recovered.
                                     _画像.SetPixel(x + _ドラッグdiff.X, y + _ドラッグdiff.Y, _範囲選択画像.GetPixel(x, y));
-                                    移動後マスク[20 * (y + _ドラッグdiff.Y) + x + _ドラッグdiff.X] = true;
+                                    移動後マスク[DotSize * (y + _ドラッグdiff.Y) + x + _ドラッグdiff.X] = true;
                                 }
                             }
                         }
@@ -966,17 +967,17 @@ namespace PictureMojiAnimationGif
                                     temp_range[0].Y = temp_range[1].Y;
                                     temp_range[1].Y = temp_y;
                                 }
-                                for (int x = 0; x < 20; x++)
+                                for (int x = 0; x < DotSize; x++)
                                 {
-                                    for (int y = 0; y < 20; y++)
+                                    for (int y = 0; y < DotSize; y++)
                                     {
                                         if (x >= temp_range[0].X && x <= temp_range[1].X && y >= temp_range[0].Y && y <= temp_range[1].Y)
                                         {
-                                            _選択マスク[(y * 20) + x] = true;
+                                            _選択マスク[(y * DotSize) + x] = true;
                                         }
                                         else
                                         {
-                                            _選択マスク[(y * 20) + x] = false;
+                                            _選択マスク[(y * DotSize) + x] = false;
                                         }
                                     }
                                 }
@@ -997,8 +998,8 @@ namespace PictureMojiAnimationGif
                     // The pointer is mapped back into the mask's unshifted coordinates by
                     // subtracting the drag offset. For example, with an offset of (3,0), pointer
                     // cell 5 tests mask cell 2.
-                    int 位置 = (X - _ドラッグdiff.X) + ((Y - _ドラッグdiff.Y) * 20);
-                    if (位置 >= 0 && 位置 <= 399)
+                    int 位置 = (X - _ドラッグdiff.X) + ((Y - _ドラッグdiff.Y) * DotSize);
+                    if (位置 >= 0 && 位置 <= DotSize * DotSize - 1)
                     {
                         if (_選択マスク[位置] == true && _選択完了 == true)
                         {
@@ -1051,11 +1052,11 @@ namespace PictureMojiAnimationGif
         /// </summary>
         public void 選択解除()
         {
-            for (int y = 0; y < 20; y++)
+            for (int y = 0; y < DotSize; y++)
             {
-                for (int x = 0; x < 20; x++)
+                for (int x = 0; x < DotSize; x++)
                 {
-                    _選択マスク[y * 20 + x] = false;
+                    _選択マスク[y * DotSize + x] = false;
                 }
             }
             if (_範囲選択画像 != null)
@@ -1078,20 +1079,20 @@ namespace PictureMojiAnimationGif
             {
                 _範囲選択画像.Dispose();
             }
-            _範囲選択画像 = new System.Drawing.Bitmap(20, 20);
-            for (int x = 0; x < 20; x++)
+            _範囲選択画像 = new System.Drawing.Bitmap(DotSize, DotSize);
+            for (int x = 0; x < DotSize; x++)
             {
-                for (int y = 0; y < 20; y++)
+                for (int y = 0; y < DotSize; y++)
                 {
-                    if (_選択マスク[y * 20 + x] == false)
+                    if (_選択マスク[y * DotSize + x] == false)
                     {
-                        _選択マスク[y * 20 + x] = true;
+                        _選択マスク[y * DotSize + x] = true;
                         _範囲選択画像.SetPixel(x, y, _画像.GetPixel(x, y));
                         _画像.SetPixel(x, y, _背景色);
                     }
                     else
                     {
-                        _選択マスク[y * 20 + x] = false;
+                        _選択マスク[y * DotSize + x] = false;
                     }
                 }
             }
@@ -1103,21 +1104,21 @@ namespace PictureMojiAnimationGif
         /// </summary>
         public void SetAllAreaSelected()
         {
-            for (int x = 0; x < 20; x++)
+            for (int x = 0; x < DotSize; x++)
             {
-                for (int y = 0; y < 20; y++)
+                for (int y = 0; y < DotSize; y++)
                 {
-                    _選択マスク[y * 20 + x] = true;
+                    _選択マスク[y * DotSize + x] = true;
                 }
             }
             if (_範囲選択画像 != null)
             {
                 _範囲選択画像.Dispose();
             }
-            _範囲選択画像 = new System.Drawing.Bitmap(20, 20);
-            for (int x = 0; x < 20; x++)
+            _範囲選択画像 = new System.Drawing.Bitmap(DotSize, DotSize);
+            for (int x = 0; x < DotSize; x++)
             {
-                for (int y = 0; y < 20; y++)
+                for (int y = 0; y < DotSize; y++)
                 {
                     _範囲選択画像.SetPixel(x, y, _画像.GetPixel(x, y));
                     _画像.SetPixel(x, y, _背景色);
@@ -1141,14 +1142,14 @@ namespace PictureMojiAnimationGif
                 _選択マスク.CopyTo(koumoku.選択マスク, 0);
                 koumoku.ドラッグdiff = _ドラッグdiff;
 
-                for (int x = 0; x < 20; x++)
+                for (int x = 0; x < DotSize; x++)
                 {
-                    for (int y = 0; y < 20; y++)
+                    for (int y = 0; y < DotSize; y++)
                     {
-                        if (_選択マスク[y * 20 + x])
+                        if (_選択マスク[y * DotSize + x])
                         {
                             _画像.SetPixel(x, y, _背景色);
-                            _選択マスク[y * 20 + x] = false;
+                            _選択マスク[y * DotSize + x] = false;
                         }
                     }
                 }
@@ -1159,7 +1160,7 @@ namespace PictureMojiAnimationGif
                 _選択開始 = false;
 
 
-                _範囲end = new System.Drawing.Point(20, 20);
+                _範囲end = new System.Drawing.Point(DotSize, DotSize);
                 _範囲start = new System.Drawing.Point(0, 0);
 
                 MouseCursorChange(this.ToolMode);
@@ -1187,11 +1188,11 @@ namespace PictureMojiAnimationGif
                 _選択マスク.CopyTo(koumoku.選択マスク, 0);
                 koumoku.ドラッグdiff = _ドラッグdiff;
 
-                for (int x = 0; x < 20; x++)
+                for (int x = 0; x < DotSize; x++)
                 {
-                    for (int y = 0; y < 20; y++)
+                    for (int y = 0; y < DotSize; y++)
                     {
-                        _選択マスク[y * 20 + x] = true;
+                        _選択マスク[y * DotSize + x] = true;
                         _画像.SetPixel(x, y, _背景色);
                         _範囲選択画像.SetPixel(x, y, _背景色);
                     }
@@ -1205,7 +1206,7 @@ namespace PictureMojiAnimationGif
 
 
                 _範囲start = new System.Drawing.Point(0, 0);
-                _範囲end = new System.Drawing.Point(19, 19);
+                _範囲end = new System.Drawing.Point(DotSize - 1, DotSize - 1);
                 MouseCursorChange(this.ToolMode);
                 編集画像.Refresh();
             }
@@ -1387,11 +1388,11 @@ namespace PictureMojiAnimationGif
                         // A moved selection is put down where it shows and lifted again there,
                         // so the region added below joins it in that place.
                         選択画像反映();
-                        for (int x = 0; x < 20; x++)
+                        for (int x = 0; x < DotSize; x++)
                         {
-                            for (int y = 0; y < 20; y++)
+                            for (int y = 0; y < DotSize; y++)
                             {
-                                if (_選択マスク[y * 20 + x] == true)
+                                if (_選択マスク[y * DotSize + x] == true)
                                 {
                                     _範囲選択画像.SetPixel(x, y, _画像.GetPixel(x, y));
                                     _画像.SetPixel(x, y, _背景色);
@@ -1403,18 +1404,18 @@ namespace PictureMojiAnimationGif
                     // The wand fills a clone, so _画像 is not altered by the fill itself. Only the
                     // lifting loop below changes _画像.
                     ff.Bmp = (System.Drawing.Bitmap)_画像.Clone();
-                    for (int x = 0; x < 20; x++)
+                    for (int x = 0; x < DotSize; x++)
                     {
-                        for (int y = 0; y < 20; y++)
+                        for (int y = 0; y < DotSize; y++)
                         {
                             // Adding the drag offset stamps the floating selection into the clone
                             // where it currently shows, so the wand sees the picture as drawn on
                             // screen rather than the picture with the lifted cells blanked out.
-                            if (_選択マスク[y * 20 + x] == true)
+                            if (_選択マスク[y * DotSize + x] == true)
                             {
-                                if ((((y + _ドラッグdiff.Y) * 20) + (x + _ドラッグdiff.X) >= 0) && (((y + _ドラッグdiff.Y) * 20) + (x + _ドラッグdiff.X) <= 399))
+                                if ((((y + _ドラッグdiff.Y) * DotSize) + (x + _ドラッグdiff.X) >= 0) && (((y + _ドラッグdiff.Y) * DotSize) + (x + _ドラッグdiff.X) <= DotSize * DotSize - 1))
                                 {
-                                    if (((x + _ドラッグdiff.X) >= 0) && ((y + _ドラッグdiff.Y) >= 0) && ((x + _ドラッグdiff.X) < 20) && ((y + _ドラッグdiff.Y) < 20))
+                                    if (((x + _ドラッグdiff.X) >= 0) && ((y + _ドラッグdiff.Y) >= 0) && ((x + _ドラッグdiff.X) < DotSize) && ((y + _ドラッグdiff.Y) < DotSize))
                                     {
                                         ff.Bmp.SetPixel(x + _ドラッグdiff.X, y + _ドラッグdiff.Y, _範囲選択画像.GetPixel(x, y));
                                     }
@@ -1442,19 +1443,19 @@ namespace PictureMojiAnimationGif
                             {
                                 _範囲選択画像.Dispose();
                             }
-                            _範囲選択画像 = new System.Drawing.Bitmap(20, 20);
+                            _範囲選択画像 = new System.Drawing.Bitmap(DotSize, DotSize);
                         }
                         if (_範囲選択画像 == null)
                         {
-                            _範囲選択画像 = new System.Drawing.Bitmap(20, 20);
+                            _範囲選択画像 = new System.Drawing.Bitmap(DotSize, DotSize);
                         }
-                        for (int x = 0; x < 20; x++)
+                        for (int x = 0; x < DotSize; x++)
                         {
-                            for (int y = 0; y < 20; y++)
+                            for (int y = 0; y < DotSize; y++)
                             {
                                 if (b.GetPixel(x, y) != ff.Bmp.GetPixel(x, y))
                                 {
-                                    _選択マスク[y * 20 + x] = true;
+                                    _選択マスク[y * DotSize + x] = true;
                                     // Each hit cell is lifted: its colour is copied into the
                                     // floating image and the cell under it is cleared to the
                                     // background colour. This way, moving the selection leaves
@@ -1466,7 +1467,7 @@ namespace PictureMojiAnimationGif
                                 {
                                     if (!_Shiftキーが押された)
                                     {
-                                        _選択マスク[y * 20 + x] = false;
+                                        _選択マスク[y * DotSize + x] = false;
                                         // Cells outside the selection are made fully transparent
                                         // in the floating image. Paint only draws cells whose mask
                                         // bit is set, so these are never shown.
@@ -1498,7 +1499,7 @@ namespace PictureMojiAnimationGif
                         _ドラッグBaseend = new System.Drawing.Point(0, 0);
                         _ドラッグ中 = false;
                         _範囲start = new System.Drawing.Point(0, 0);
-                        _範囲end = new System.Drawing.Point(19, 19);
+                        _範囲end = new System.Drawing.Point(DotSize - 1, DotSize - 1);
                     }
                 }
                 else
@@ -1550,25 +1551,25 @@ namespace PictureMojiAnimationGif
                     // The range is reset to the whole grid. The selected rectangle survives only
                     // in the mask and in temp_range.
                     _範囲start = new System.Drawing.Point(0, 0);
-                    _範囲end = new System.Drawing.Point(19, 19);
+                    _範囲end = new System.Drawing.Point(DotSize - 1, DotSize - 1);
                     if (_範囲選択画像 != null)
                     {
                         _範囲選択画像.Dispose();
                     }
-                    _範囲選択画像 = new System.Drawing.Bitmap(20, 20);
-                    for (int x = 0; x < 20; x++)
+                    _範囲選択画像 = new System.Drawing.Bitmap(DotSize, DotSize);
+                    for (int x = 0; x < DotSize; x++)
                     {
-                        for (int y = 0; y < 20; y++)
+                        for (int y = 0; y < DotSize; y++)
                         {
                             if (x >= temp_range[0].X && x <= temp_range[1].X && y >= temp_range[0].Y && y <= temp_range[1].Y)
                             {
-                                _選択マスク[(y * 20) + x] = true;
+                                _選択マスク[(y * DotSize) + x] = true;
                                 _範囲選択画像.SetPixel(x, y, _画像.GetPixel(x, y));
                                 _画像.SetPixel(x, y, _背景色);
                             }
                             else
                             {
-                                _選択マスク[(y * 20) + x] = false;
+                                _選択マスク[(y * DotSize) + x] = false;
                             }
                         }
                     }
@@ -1622,11 +1623,11 @@ namespace PictureMojiAnimationGif
                         ff.FloodFill();
                         break;
                     case ToolMode.範囲消去:
-                        for (int x = 0; x < 20; x++)
+                        for (int x = 0; x < DotSize; x++)
                         {
-                            for (int y = 0; y < 20; y++)
+                            for (int y = 0; y < DotSize; y++)
                             {
-                                if (履歴項目.選択マスク[y * 20 + x])
+                                if (履歴項目.選択マスク[y * DotSize + x])
                                 {
                                     _画像.SetPixel(x, y, 履歴項目.色);
                                 }
@@ -1682,24 +1683,24 @@ namespace PictureMojiAnimationGif
 
         private void pictureBoxPreview_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
         {
-            System.Drawing.Bitmap preview = new System.Drawing.Bitmap(20, 20);
+            System.Drawing.Bitmap preview = new System.Drawing.Bitmap(DotSize, DotSize);
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(preview);
             g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.Half;
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
-            g.DrawImage(_画像, new System.Drawing.Rectangle(new System.Drawing.Point(0, 0), new System.Drawing.Size(20, 20)));
+            g.DrawImage(_画像, new System.Drawing.Rectangle(new System.Drawing.Point(0, 0), new System.Drawing.Size(DotSize, DotSize)));
             if ((this.ToolMode == ToolMode.範囲選択) || this.ToolMode == ToolMode.自動選択)
             {
                 if (_範囲選択画像 != null)
                 {
                     int DiffX = _ドラッグdiff.X;
                     int DiffY = _ドラッグdiff.Y;
-                    for (int x = 0; x < 20; x++)
+                    for (int x = 0; x < DotSize; x++)
                     {
-                        for (int y = 0; y < 20; y++)
+                        for (int y = 0; y < DotSize; y++)
                         {
                             using (System.Drawing.SolidBrush b = new System.Drawing.SolidBrush(_範囲選択画像.GetPixel(x, y)))
                             {
-                                if (_選択マスク[x + (y * 20)])
+                                if (_選択マスク[x + (y * DotSize)])
                                 {
                                     g.FillRectangle(b, x + DiffX, y + DiffY, 1, 1);
                                 }
@@ -1711,20 +1712,20 @@ namespace PictureMojiAnimationGif
             g.Dispose();
             e.Graphics.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.Half;
             e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
-            e.Graphics.DrawImage(_画像, new System.Drawing.Rectangle(new System.Drawing.Point(0, 0), new System.Drawing.Size(20, 20)));
+            e.Graphics.DrawImage(_画像, new System.Drawing.Rectangle(new System.Drawing.Point(0, 0), new System.Drawing.Size(DotSize, DotSize)));
             if ((this.ToolMode == ToolMode.範囲選択) || this.ToolMode == ToolMode.自動選択)
             {
                 if (_範囲選択画像 != null)
                 {
                     int DiffX = _ドラッグdiff.X;
                     int DiffY = _ドラッグdiff.Y;
-                    for (int x = 0; x < 20; x++)
+                    for (int x = 0; x < DotSize; x++)
                     {
-                        for (int y = 0; y < 20; y++)
+                        for (int y = 0; y < DotSize; y++)
                         {
                             using (System.Drawing.SolidBrush b = new System.Drawing.SolidBrush(_範囲選択画像.GetPixel(x, y)))
                             {
-                                if (_選択マスク[x + (y * 20)])
+                                if (_選択マスク[x + (y * DotSize)])
                                 {
                                     e.Graphics.FillRectangle(b, x + DiffX, y + DiffY, 1, 1);
                                 }
@@ -1779,7 +1780,7 @@ namespace PictureMojiAnimationGif
             // on its grid line.
             using (System.Drawing.Font font = new System.Drawing.Font("System", _倍率 * 0.6f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel))
             {
-                for (int i = 0; i < 20; i++)
+                for (int i = 0; i < DotSize; i++)
                 {
                     System.Drawing.Size textSize = System.Windows.Forms.TextRenderer.MeasureText(i.ToString(), font);
                     System.Drawing.PointF xPos = new System.Drawing.PointF(i * _倍率 + 編集画像.Left - textSize.Width / 2, 0f);
@@ -1945,7 +1946,7 @@ namespace PictureMojiAnimationGif
             // Clearing the history and replacing _原画 makes the blank picture the new undo base, so
             // undo cannot go back past it.
             ドット操作履歴.Clear();
-            _画像 = new System.Drawing.Bitmap(20, 20, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            _画像 = new System.Drawing.Bitmap(DotSize, DotSize, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(_画像);
             g.Clear(System.Drawing.Color.White);
             _画像.Palette = GetColorPalette(256);
